@@ -26,6 +26,14 @@ namespace REPOGambling
         /// </summary>
         private static int spinTimes = 0;
         private const float spinCooldown = 1.5f;
+        // Shared with SlotMachineRPCHandler, so every client stops the reels on the same angles.
+        internal static readonly string[] FruitNames = new[] { "Strawberry", "Spade", "Clove", "7", "Cherry" };
+        internal static readonly float[][] ReelFruitAngles = new float[][]
+        {
+            new float[] { -45f, -119f, -180f, -255, -330f },
+            new float[] { -45f, -119f, -180f, -255, -330f },
+            new float[] { -45f, -119f, -180f, -255, -330f }
+        };
 
         [HarmonyPostfix]
         private static void SlotMachinePlacement()
@@ -329,6 +337,7 @@ namespace REPOGambling
             state.IsSpinning = true;
             // The cost is taken up front on the spinning client, whatever the outcome.
             SemiFunc.StatSetRunCurrency(currency - cost);
+            spinTimes++;
 
             PlayWheelSound(GamblingSound.Spin, wheelMachine.transform);
             PlayWheelSound(GamblingSound.WheelLoop, wheelMachine.transform);
@@ -457,7 +466,7 @@ namespace REPOGambling
             state.IsSpinning = false;
         }
 
-        private static void ApplyUpgradeDirect(int upgradeIndex, string steamID)
+        internal static void ApplyUpgradeDirect(int upgradeIndex, string steamID)
         {
             // The order must match upgradeNames in UpgradeAnnounce, because one index selects
             // both.
@@ -894,7 +903,7 @@ namespace REPOGambling
             chatManager.PossessChatScheduleEnd();
 
             REPOGambling.Instance.StartCoroutine(DelayedDeath(avatar, message.Length, typingSpeed));
-            SpecialPrize(nadeOrigin);
+            SpecialPrize(nadeOrigin.parent);
         }
 
         private static IEnumerator DelayedDeath(PlayerAvatar avatar, int messageLength, float typingSpeed)
@@ -1019,13 +1028,8 @@ namespace REPOGambling
             {
                 Debug.Log("[REPOGambling] Special Prize Origin could not be found..");
             }
-            var fruitNames = new[] { "Strawberry", "Spade", "Clove", "7", "Cherry" };
-            float[][] reelFruitAngles = new float[][]
-            {
-                new float[] { -45f, -119f, -180f, -255, -330f },
-                new float[] { -45f, -119f, -180f, -255, -330f },
-                new float[] { -45f, -119f, -180f, -255, -330f }
-            };
+            var fruitNames = FruitNames;
+            float[][] reelFruitAngles = ReelFruitAngles;
 
             int[] results = new int[3];
             int forcedDevIndex = REPOGambling.Instance.devForceSlotResult.Value;
@@ -1533,7 +1537,7 @@ namespace REPOGambling
 
             if (isSpecialCombo)
             {
-                SpecialPrize(nadeOrigin);
+                SpecialPrize(nadeOrigin.parent);
             }
 
             // A zero multiplier, from a loss or a config value of 0, takes the loss branch.
