@@ -1,6 +1,5 @@
 // Stand-in for what the game's executable does between two runs: it starts a new, empty world.
 // Only a host that runs the game more than once in a process (the tests) calls it.
-using BepInEx;
 using Photon.Pun;
 using REPOLib.Modules;
 
