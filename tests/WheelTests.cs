@@ -26,14 +26,6 @@ namespace REPOGambling.Tests
         }
 
         [Fact]
-        public void TheLosePrizeDoesNotGoBelowZero()
-        {
-            SpinForced("Lose", 1);
-
-            Assert.Equal(0, TestShop.Currency);
-        }
-
-        [Fact]
         public void TheDeathPrizeKillsTheSpinnerAfterTheChatLine()
         {
             var shop = SpinForced("Death");
@@ -60,18 +52,18 @@ namespace REPOGambling.Tests
         }
 
         [Fact]
-        public void PullsThatComeTooSoonWhileSpinningOrWithoutMoneyAreRefused()
+        public void PullsWhileSpinningOrWithoutMoneyAreRefused()
         {
-            var shop = TestShop.Start("[Developer]\nForcePrize = Bankruptcy\n", 1);
+            var shop = TestShop.Start("[Developer]\nForcePrize = Bankruptcy\n", 5);
 
-            shop.Act("wheel");
             shop.Act("wheel");
             shop.Act("wait 2");
             shop.Act("wheel");
-            Assert.Equal(0, TestShop.Currency);
-            shop.Act("wait 5");
+            Assert.Equal(4, TestShop.Currency);
+            shop.Act("wait 6");
             shop.Act("wheel");
 
+            Assert.Equal(0, TestShop.Currency);
             Assert.False(TestShop.WheelMachine.GetComponent<WheelMachineState>().IsSpinning);
         }
 

@@ -21,7 +21,8 @@ namespace UnityEngine
                 return;
             }
             var place = transform.parent != null ? transform.parent.name + "/" + name : name;
-            Console.WriteLine($"[Audio] {place} plays {clip.name} at volume {volumeScale:0.##}");
+            var group = outputAudioMixerGroup != null ? " through " + outputAudioMixerGroup.name : "";
+            Console.WriteLine($"[Audio] {place} plays {clip.name} at volume {volumeScale:0.##}{group}");
         }
     }
 

@@ -85,7 +85,10 @@ namespace UnityEngine
         /// </summary>
         public static void InitState(int seed)
         {
-            generator = new System.Random(seed);
+            // System.Random's first draws follow nearby seeds closely, so the seed is mixed first.
+            ulong mixed = ((ulong)(uint)seed + 0x9E3779B97F4A7C15UL) * 0xBF58476D1CE4E5B9UL;
+            mixed = (mixed ^ (mixed >> 27)) * 0x94D049BB133111EBUL;
+            generator = new System.Random((int)((mixed ^ (mixed >> 31)) & int.MaxValue));
         }
 
         /// <summary>

@@ -75,11 +75,6 @@ namespace UnityEngine
         {
             return FindObjectsOfType<T>();
         }
-
-        public override string ToString()
-        {
-            return $"{name} ({GetType().Name})";
-        }
     }
 
     public enum FindObjectsSortMode
