@@ -866,7 +866,7 @@ namespace REPOGambling
             REPOGambling.Instance.StartCoroutine(DelayedDeath(avatar, message.Length, typingSpeed));
         }
 
-        private static void CheaterDestruction(Transform nadeOrigin, int actorNumber)
+        private static void CheaterDestruction(Transform machineParent, int actorNumber)
         {
             // This runs on every client that reaches it. Only the cheater's own client continues,
             // and it uses its local avatar from ChatManager.
@@ -903,7 +903,7 @@ namespace REPOGambling
             chatManager.PossessChatScheduleEnd();
 
             REPOGambling.Instance.StartCoroutine(DelayedDeath(avatar, message.Length, typingSpeed));
-            SpecialPrize(nadeOrigin.parent);
+            SpecialPrize(machineParent);
         }
 
         private static IEnumerator DelayedDeath(PlayerAvatar avatar, int messageLength, float typingSpeed)
@@ -1098,7 +1098,7 @@ namespace REPOGambling
                     }
                 } while (IsWinningSlotResult(results, fruitNames));
 
-                Debug.Log($"[REPOGambling] Force loss result after {attempts} attempts: {fruitNames[results[0]]}, {fruitNames[results[1]]}, {fruitNames[results[2]]}");
+                Debug.Log($"[REPOGambling] Force loss result after {attempts} attempts: {string.Join(", ", results.Select(r => r < 0 ? "missing" : fruitNames[r]))}");
             }
             else
             {
@@ -1195,7 +1195,7 @@ namespace REPOGambling
                     int cheaterActorNumber = state.lastActorNumber;
                     if (cheaterActorNumber != -1)
                     {
-                        CheaterDestruction(nadeOrigin, cheaterActorNumber);
+                        CheaterDestruction(slotMachine.transform, cheaterActorNumber);
                     }
                     else
                         Debug.LogWarning("[REPOGambling] No actor number cached — cheater not punished.");
@@ -1537,7 +1537,7 @@ namespace REPOGambling
 
             if (isSpecialCombo)
             {
-                SpecialPrize(nadeOrigin.parent);
+                SpecialPrize(state.transform);
             }
 
             // A zero multiplier, from a loss or a config value of 0, takes the loss branch.

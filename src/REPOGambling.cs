@@ -424,7 +424,7 @@ namespace REPOGambling
                     error = "Null Or Empty Resource String!";
                     return false;
                 }
-                var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resource);
+                using var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream(resource);
 
                 if (stream == null)
                 {
@@ -468,7 +468,7 @@ namespace REPOGambling
                 }
                 else
                 {
-                    this.HasLoadedABundle = true; // stops recursion
+                    error = "AssetBundle.LoadFromMemory returned null!";
                 }
             }
             catch (Exception e)

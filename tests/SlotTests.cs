@@ -92,6 +92,12 @@ namespace REPOGambling.Tests
             Assert.All(grenades, grenade => Assert.InRange((grenade.transform.position - origin).magnitude, 0.19f, 1.01f));
             // The pair of Spades also pays Two Match.
             Assert.Equal(52, TestShop.Currency);
+
+            // Without a Nade Origin the combo is skipped, and the spin still pays.
+            Object.Destroy(machine.Find("Nade Origin")!.gameObject);
+            shop.Plugin.StartCoroutine(EnvironmentPlacementPatch.SpinAndStop(rolls, new[] { 4, 1, 1 }, angles, fruitNames, null!, state, machine.Find("Nade Origin")!));
+            shop.Act("wait 7");
+            Assert.Equal(54, TestShop.Currency);
         }
     }
 }
