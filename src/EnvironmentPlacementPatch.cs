@@ -115,7 +115,7 @@ namespace REPOGambling
                 {
                     // The grabber is read when the grab starts, so the spin is credited to whoever
                     // pulled the handle.
-                    rollGrabArea.grabAreas[0].grabAreaEventOnStart.AddListener(() => SpinSlotMachine(slot, rollGrabArea.GetLatestGrabber()));;
+                    rollGrabArea.grabAreas[0].grabAreaEventOnStart.AddListener(() => SpinSlotMachine(slot, rollGrabArea.GetLatestGrabber()));
                 }
 
                 var upGrabArea = betUp?.GetComponent<PhysGrabObjectGrabArea>();
@@ -419,7 +419,6 @@ namespace REPOGambling
         public static IEnumerator SpinWheelCoroutine(Transform wheel, PrizeEntry prize, int cost, PlayerAvatar avatar, WheelMachineState state)
         {
             float spinTime = 6.13f;
-            float spinSpeed = 180f;
             float elapsed = 0f;
             float startAngle = wheel.localEulerAngles.z;
             float extraRotations = 1080f;
@@ -1037,7 +1036,6 @@ namespace REPOGambling
             bool forceDevResult = forcedDevIndex >= 0 && forcedDevIndex < fruitNames.Length;
 
             var rolls = new Transform[3];
-            float forceWinChance = Mathf.Clamp(REPOGambling.Instance.slotForceWinChance.Value, 0f, 1f);
             // Force win and force loss are two separate draws. Force loss is tried only when force
             // win did not hit.
             bool isForceWinSpin = UnityEngine.Random.value < REPOGambling.Instance.slotForceWinChance.Value;
