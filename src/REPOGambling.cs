@@ -76,7 +76,7 @@ namespace REPOGambling
             SetupConfig();
 
             // Detach from any parent
-            base.gameObject.transform.parent = null;
+            gameObject.transform.parent = null;
             // HideAndDontSave keeps this object from being destroyed when a scene loads. Detaching
             // first matters because a child is destroyed along with its parent.
             gameObject.hideFlags = HideFlags.HideAndDontSave;
@@ -84,7 +84,7 @@ namespace REPOGambling
             Patch();
 
             // List all embedded resources in DLL
-            foreach (var res in System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceNames())
+            foreach (var res in Assembly.GetExecutingAssembly().GetManifestResourceNames())
             {
                 Logger.LogInfo("Embedded resource: " + res);
             }
@@ -483,13 +483,13 @@ namespace REPOGambling
         /// Never throws. Failures are stored in error and null is returned, also when no bundle has
         /// loaded.
         /// </summary>
-        public T? Load<T>(string str) where T : UnityEngine.Object
+        public T? Load<T>(string assetName) where T : UnityEngine.Object
         {
             try
             {
                 if (HasLoadedABundle)
                 {
-                    T? tmpAsset = bundle.LoadAsset(str, typeof(T)) as T;
+                    T? tmpAsset = bundle.LoadAsset(assetName, typeof(T)) as T;
                     tmpAsset.hideFlags |= HideFlags.DontUnloadUnusedAsset;
                     return tmpAsset;
                 }
